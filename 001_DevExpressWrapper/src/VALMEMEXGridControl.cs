@@ -1,4 +1,3 @@
-using DevExpress.Utils;
 using DevExpress.Xpf.Grid;
 
 namespace DevExpressWrapper

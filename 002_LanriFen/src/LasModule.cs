@@ -143,7 +143,7 @@ namespace LanriFen
         public ushort Intensity;
         public byte? ReturnNumber_NumberOfReturns_ScanDirectionFlag_EdgeOfFlightLine;
         public byte? Classification;
-        public byte? ScanAngleRank;
+        public sbyte? ScanAngleRank;
         public byte? UserData;
         public ushort PointSourceID;
 
@@ -164,7 +164,7 @@ namespace LanriFen
         public byte? ScannerChannel;
         public short? ScanAngle;
 
-        // Formats 4 and 5 (WDP reference fields).
+        // Formats 4, 5, 9 and 10 (WDP reference fields).
         public byte? WavePacketDescriptorIndex;
         public ulong? WaveformPacketOffset;
         public uint? WaveformPacketSize;
@@ -227,19 +227,19 @@ namespace LanriFen
 
             p.Intensity = _binaryReader.ReadUInt16();
 
-            if (Header.PointDataFormatID <= 3)
+            if (Header.PointDataFormatID <= 5)
             {
-                // Point Data Format 0-3
+                // Point Data Format 0-5
                 p.ReturnNumber_NumberOfReturns_ScanDirectionFlag_EdgeOfFlightLine = _binaryReader.ReadByte();
                 p.Classification = _binaryReader.ReadByte();
-                p.ScanAngleRank = _binaryReader.ReadByte();
+                p.ScanAngleRank = _binaryReader.ReadSByte();
                 p.UserData = _binaryReader.ReadByte();
                 p.PointSourceID = _binaryReader.ReadUInt16();
                 // bytesRead tracks how many bytes the known fields took, so the seek below can
                 // skip extra per-record bytes up to PointDataRecordLength.
                 bytesRead = 20; // base size for format 0
 
-                if (Header.PointDataFormatID == 1)
+                if (Header.PointDataFormatID == 1 || Header.PointDataFormatID == 4)
                 {
                     p.GPSTime = _binaryReader.ReadDouble();
                     bytesRead = 28;
@@ -251,7 +251,7 @@ namespace LanriFen
                     p.Blue = _binaryReader.ReadUInt16();
                     bytesRead = 26;
                 }
-                else if (Header.PointDataFormatID == 3)
+                else if (Header.PointDataFormatID == 3 || Header.PointDataFormatID == 5)
                 {
                     p.GPSTime = _binaryReader.ReadDouble();
                     p.Red = _binaryReader.ReadUInt16();
@@ -260,17 +260,20 @@ namespace LanriFen
                     bytesRead = 34;
                 }
             }
-            else if (Header.PointDataFormatID >= 6 && Header.PointDataFormatID <= 8)
+            else if (Header.PointDataFormatID >= 6 && Header.PointDataFormatID <= 10)
             {
-                // Point Data Format 6-8
+                // Point Data Format 6-10
                 byte byte14 = _binaryReader.ReadByte();
                 // In formats 6-10 the return number and return count are each four bits of one
                 // byte. For example, 0x21 gives return 1 of 2.
                 p.ReturnNumber = (byte)(byte14 & 0x0F);
                 p.NumberOfReturns = (byte)((byte14 >> 4) & 0x0F);
 
-                p.ClassificationFlags = _binaryReader.ReadByte();
-                p.ScannerChannel = _binaryReader.ReadByte();
+                // One byte holds the classification flags (bits 0-3), the scanner channel (bits
+                // 4-5), the scan direction (bit 6) and the edge of flight line (bit 7).
+                byte byte15 = _binaryReader.ReadByte();
+                p.ClassificationFlags = (byte)(byte15 & 0xCF);
+                p.ScannerChannel = (byte)((byte15 >> 4) & 0x03);
                 p.Classification = _binaryReader.ReadByte();
                 p.UserData = _binaryReader.ReadByte();
                 p.ScanAngle = _binaryReader.ReadInt16();
@@ -278,61 +281,35 @@ namespace LanriFen
                 p.GPSTime = _binaryReader.ReadDouble();
                 bytesRead = 30;
 
-                if (Header.PointDataFormatID >= 7)
+                if (Header.PointDataFormatID == 7 || Header.PointDataFormatID == 8 || Header.PointDataFormatID == 10)
                 {
                     p.Red = _binaryReader.ReadUInt16();
                     p.Green = _binaryReader.ReadUInt16();
                     p.Blue = _binaryReader.ReadUInt16();
                     bytesRead = 36;
                 }
-                if (Header.PointDataFormatID == 8)
+                if (Header.PointDataFormatID == 8 || Header.PointDataFormatID == 10)
                 {
                     p.NIR = _binaryReader.ReadUInt16();
                     bytesRead = 38;
                 }
             }
-            else if (Header.PointDataFormatID == 4 && Header.PointDataFormatID == 9)
-            {
-                p.GPSTime = _binaryReader.ReadDouble();
-                p.WavePacketDescriptorIndex = _binaryReader.ReadByte();
-                p.WaveformPacketOffset = _binaryReader.ReadUInt64();
-                p.WaveformPacketSize = _binaryReader.ReadUInt32();
-                p.ReturnPointWaveformLocation = _binaryReader.ReadSingle();
-                p.WaveformX = _binaryReader.ReadSingle();
-                p.WaveformY = _binaryReader.ReadSingle();
-                p.WaveformZ = _binaryReader.ReadSingle();
-                bytesRead = 57;
-
-                if (Header.PointDataFormatID == 9)
-                {
-                    p.NIR = _binaryReader.ReadUInt16();
-                    bytesRead = 59;
-                }
-            }
-            else if (Header.PointDataFormatID == 5 && Header.PointDataFormatID == 10)
-            {
-                p.GPSTime = _binaryReader.ReadDouble();
-                p.Red = _binaryReader.ReadUInt16();
-                p.Green = _binaryReader.ReadUInt16();
-                p.Blue = _binaryReader.ReadUInt16();
-                p.WavePacketDescriptorIndex = _binaryReader.ReadByte();
-                p.WaveformPacketOffset = _binaryReader.ReadUInt64();
-                p.WaveformPacketSize = _binaryReader.ReadUInt32();
-                p.ReturnPointWaveformLocation = _binaryReader.ReadSingle();
-                p.WaveformX = _binaryReader.ReadSingle();
-                p.WaveformY = _binaryReader.ReadSingle();
-                p.WaveformZ = _binaryReader.ReadSingle();
-                bytesRead = 63;
-
-                if (Header.PointDataFormatID == 10)
-                {
-                    p.NIR = _binaryReader.ReadUInt16();
-                    bytesRead = 67;
-                }
-            }
             else
             {
                 throw new NotSupportedException(string.Format("Point Data Format {0} not supported.", Header.PointDataFormatID));
+            }
+
+            // Formats 4, 5, 9 and 10 end with the wave packet.
+            if (Header.PointDataFormatID == 4 || Header.PointDataFormatID == 5 || Header.PointDataFormatID == 9 || Header.PointDataFormatID == 10)
+            {
+                p.WavePacketDescriptorIndex = _binaryReader.ReadByte();
+                p.WaveformPacketOffset = _binaryReader.ReadUInt64();
+                p.WaveformPacketSize = _binaryReader.ReadUInt32();
+                p.ReturnPointWaveformLocation = _binaryReader.ReadSingle();
+                p.WaveformX = _binaryReader.ReadSingle();
+                p.WaveformY = _binaryReader.ReadSingle();
+                p.WaveformZ = _binaryReader.ReadSingle();
+                bytesRead += 29;
             }
 
             // Seek if there are extra Extra Bytes / End of Point Data

@@ -207,6 +207,12 @@ namespace LanriFen
             _yMax = Math.Max(_yMax, p.Y);
             _zMax = Math.Max(_zMax, p.Z);
 
+            // Counted under the return number as written: return 1 at index 0, and 0 is not counted.
+            int returnNumber = _pointDataFormat <= 5
+                ? (p.ReturnNumber_NumberOfReturns_ScanDirectionFlag_EdgeOfFlightLine ?? 0) & 0x07
+                : (p.ReturnNumber ?? 1) & 0x0F;
+            if (returnNumber > 0) _returnsCount[returnNumber - 1]++;
+
             switch (_pointDataFormat)
             {
                 case 0:
@@ -258,8 +264,7 @@ namespace LanriFen
                         byte nr = p.NumberOfReturns ?? 1;
                         byte packed = (byte)((rn & 0x0F) | ((nr & 0x0F) << 4));
                         _binaryWriter.Write(packed);
-                        _binaryWriter.Write(p.ClassificationFlags ?? (byte)0);
-                        _binaryWriter.Write(p.ScannerChannel ?? (byte)0);
+                        _binaryWriter.Write((byte)(((p.ClassificationFlags ?? 0) & 0xCF) | (((p.ScannerChannel ?? 0) & 0x03) << 4)));
                         _binaryWriter.Write(p.Classification ?? (byte)0);
                         _binaryWriter.Write(p.UserData ?? (byte)0);
                         _binaryWriter.Write(p.ScanAngle ?? (short)0);
@@ -274,8 +279,7 @@ namespace LanriFen
                         byte nr = p.NumberOfReturns ?? 1;
                         byte packed = (byte)((rn & 0x0F) | ((nr & 0x0F) << 4));
                         _binaryWriter.Write(packed);
-                        _binaryWriter.Write(p.ClassificationFlags ?? (byte)0);
-                        _binaryWriter.Write(p.ScannerChannel ?? (byte)0);
+                        _binaryWriter.Write((byte)(((p.ClassificationFlags ?? 0) & 0xCF) | (((p.ScannerChannel ?? 0) & 0x03) << 4)));
                         _binaryWriter.Write(p.Classification ?? (byte)0);
                         _binaryWriter.Write(p.UserData ?? (byte)0);
                         _binaryWriter.Write(p.ScanAngle ?? (short)0);
@@ -293,8 +297,7 @@ namespace LanriFen
                         byte nr = p.NumberOfReturns ?? 1;
                         byte packed = (byte)((rn & 0x0F) | ((nr & 0x0F) << 4));
                         _binaryWriter.Write(packed);
-                        _binaryWriter.Write(p.ClassificationFlags ?? (byte)0);
-                        _binaryWriter.Write(p.ScannerChannel ?? (byte)0);
+                        _binaryWriter.Write((byte)(((p.ClassificationFlags ?? 0) & 0xCF) | (((p.ScannerChannel ?? 0) & 0x03) << 4)));
                         _binaryWriter.Write(p.Classification ?? (byte)0);
                         _binaryWriter.Write(p.UserData ?? (byte)0);
                         _binaryWriter.Write(p.ScanAngle ?? (short)0);
@@ -309,10 +312,7 @@ namespace LanriFen
 
                 case 4: // Waveform packet (format 4)
                     {
-                        byte rn = p.ReturnNumber ?? 1;
-                        byte nr = p.NumberOfReturns ?? 1;
-                        byte packed = (byte)((rn & 0x0F) | ((nr & 0x0F) << 4));
-                        _binaryWriter.Write(packed);
+                        _binaryWriter.Write(p.ReturnNumber_NumberOfReturns_ScanDirectionFlag_EdgeOfFlightLine ?? (byte)0);
                         _binaryWriter.Write(p.Classification ?? (byte)0);
                         _binaryWriter.Write(p.ScanAngleRank ?? (sbyte)0);
                         _binaryWriter.Write(p.UserData ?? (byte)0);
@@ -330,10 +330,7 @@ namespace LanriFen
 
                 case 5: // Waveform packet + RGB (format 5)
                     {
-                        byte rn = p.ReturnNumber ?? 1;
-                        byte nr = p.NumberOfReturns ?? 1;
-                        byte packed = (byte)((rn & 0x0F) | ((nr & 0x0F) << 4));
-                        _binaryWriter.Write(packed);
+                        _binaryWriter.Write(p.ReturnNumber_NumberOfReturns_ScanDirectionFlag_EdgeOfFlightLine ?? (byte)0);
                         _binaryWriter.Write(p.Classification ?? (byte)0);
                         _binaryWriter.Write(p.ScanAngleRank ?? (sbyte)0);
                         _binaryWriter.Write(p.UserData ?? (byte)0);
@@ -358,8 +355,7 @@ namespace LanriFen
                         byte nr = p.NumberOfReturns ?? 1;
                         byte packed = (byte)((rn & 0x0F) | ((nr & 0x0F) << 4));
                         _binaryWriter.Write(packed);
-                        _binaryWriter.Write(p.ClassificationFlags ?? (byte)0);
-                        _binaryWriter.Write(p.ScannerChannel ?? (byte)0);
+                        _binaryWriter.Write((byte)(((p.ClassificationFlags ?? 0) & 0xCF) | (((p.ScannerChannel ?? 0) & 0x03) << 4)));
                         _binaryWriter.Write(p.Classification ?? (byte)0);
                         _binaryWriter.Write(p.UserData ?? (byte)0);
                         _binaryWriter.Write(p.ScanAngle ?? (short)0);
@@ -375,14 +371,13 @@ namespace LanriFen
                     }
                     break;
 
-                case 10: // Format 9 + waveform + RGB + NIR (format 10)
+                case 10: // Format 8 + waveform (format 10)
                     {
                         byte rn = p.ReturnNumber ?? 1;
                         byte nr = p.NumberOfReturns ?? 1;
                         byte packed = (byte)((rn & 0x0F) | ((nr & 0x0F) << 4));
                         _binaryWriter.Write(packed);
-                        _binaryWriter.Write(p.ClassificationFlags ?? (byte)0);
-                        _binaryWriter.Write(p.ScannerChannel ?? (byte)0);
+                        _binaryWriter.Write((byte)(((p.ClassificationFlags ?? 0) & 0xCF) | (((p.ScannerChannel ?? 0) & 0x03) << 4)));
                         _binaryWriter.Write(p.Classification ?? (byte)0);
                         _binaryWriter.Write(p.UserData ?? (byte)0);
                         _binaryWriter.Write(p.ScanAngle ?? (short)0);
@@ -391,6 +386,7 @@ namespace LanriFen
                         _binaryWriter.Write(p.Red ?? (ushort)0);
                         _binaryWriter.Write(p.Green ?? (ushort)0);
                         _binaryWriter.Write(p.Blue ?? (ushort)0);
+                        _binaryWriter.Write(p.NIR ?? (ushort)0);
                         _binaryWriter.Write(p.WavePacketDescriptorIndex ?? (byte)0);
                         _binaryWriter.Write(p.WaveformPacketOffset ?? 0UL);
                         _binaryWriter.Write(p.WaveformPacketSize ?? 0U);
@@ -398,7 +394,6 @@ namespace LanriFen
                         _binaryWriter.Write(p.WaveformX ?? 0F);
                         _binaryWriter.Write(p.WaveformY ?? 0F);
                         _binaryWriter.Write(p.WaveformZ ?? 0F);
-                        _binaryWriter.Write(p.NIR ?? (ushort)0);
                     }
                     break;
 
