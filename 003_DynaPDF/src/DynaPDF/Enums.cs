@@ -2,6 +2,26 @@ namespace DynaPDF
 {
 
 /// <summary>
+/// The numbers are passed across as is, so they must not be renumbered. The NoClose variants do not
+/// close the path first.
+/// </summary>
+public enum TPathFillMode
+{
+    fmFillNoClose = 0x00,
+    fmStrokeNoClose = 0x01,
+    fmFillStrokeNoClose = 0x02,
+    fmFill = 0x03,
+    fmStroke = 0x04,
+    fmFillStroke = 0x05,
+    fmFillEvOdd = 0x06,
+    fmFillStrokeEvOdd = 0x07,
+    fmFillEvOddNoClose = 0x08,
+    fmFillStrokeEvOddNoClose = 0x09,
+    fmNoFill = 0x0A,
+    fmClose = 0x0B
+}
+
+/// <summary>
 /// Bit flags; combine with bitwise OR. rifDefault (0) sets no flag.
 /// </summary>
 public enum TReplaceImageFlags

@@ -4,26 +4,6 @@ using DynaPDF;
 namespace IxveRa
 {
 /// <summary>
-/// The numbers are passed across as is, so they must not be renumbered. The NoClose variants do not
-/// close the path first.
-/// </summary>
-public enum PathFillMode
-{
-    fmFillNoClose = 0x00,
-    fmStrokeNoClose = 0x01,
-    fmFillStrokeNoClose = 0x02,
-    fmFill = 0x03,
-    fmStroke = 0x04,
-    fmFillStroke = 0x05,
-    fmFillEvOdd = 0x06,
-    fmFillStrokeEvOdd = 0x07,
-    fmFillEvOddNoClose = 0x08,
-    fmFillStrokeEvOddNoClose = 0x09,
-    fmNoFill = 0x0A,
-    fmClose = 0x0B
-}
-
-/// <summary>
 /// A snapshot of the graphics state. It is copied by value on save and restore, so it takes no part
 /// in reference sharing, except that ActiveFont is a native pointer that is not owned here.
 /// </summary>
