@@ -161,4 +161,64 @@ namespace DynaPDF
         jsRoundJoin,
         jsBevelJoin
     }
+
+    /// <summary>
+    /// A font's names and metrics, in glyph space units (1000 to the em).
+    /// </summary>
+    public struct TPDFFontInfo
+    {
+        public string FontName;
+        public string FontFamily;
+        public float CapHeight;
+        public float Ascent;
+    }
+
+    /// <summary>
+    /// A layer (optional content group) of the document.
+    /// </summary>
+    public struct TPDFOCG
+    {
+        public int Handle;
+        internal string m_Name;
+
+        public string Name()
+        {
+            return m_Name ?? "";
+        }
+    }
+
+    /// <summary>
+    /// One range of the document's page labels: from the zero-based page StartRange on, pages are
+    /// numbered from FirstPageNum in the numbering style Format (D, R, r, A, a; null for none),
+    /// after Prefix.
+    /// </summary>
+    public struct TPDFPageLabel
+    {
+        public int StartRange;
+        public string Format;
+        public string Prefix;
+        public int FirstPageNum;
+    }
+
+    [Flags]
+    public enum TImportFlags
+    {
+        ifImportAll = 0x01,
+        ifImportAsPage = 0x02
+    }
+
+    public enum TPwdType
+    {
+        ptOpen
+    }
+
+    public enum TPageBoundary
+    {
+        pbCropBox
+    }
+
+    public enum TParseFlags
+    {
+        pfNone = 0
+    }
 }

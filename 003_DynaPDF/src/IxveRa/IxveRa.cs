@@ -870,6 +870,7 @@ namespace IxveRa
         public PdfInformation( DynaPDF.CPDF cpdf )
         {
             pdf = cpdf;
+            pageCount = pdf.GetPageCount();
 
             getOcgs();
             getPageLabels();
