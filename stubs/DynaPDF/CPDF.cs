@@ -247,7 +247,6 @@ namespace DynaPDF
         public bool GetOCG(int Handle, ref TPDFOCG OCG)
         {
             if (Handle < 0 || Handle >= m_OCGs.Count) return false;
-            OCG.Handle = Handle;
             OCG.m_Name = m_OCGs[Handle].Name;
             return true;
         }

@@ -55,13 +55,12 @@ namespace DynaPDF
         ofDefault = 0
     }
 
+    /// <summary>
+    /// An area handed to the engine by reference; the engine alone reads it.
+    /// </summary>
     [StructLayout(LayoutKind.Sequential)]
     public struct TFltRect
     {
-        public float Left;
-        public float Bottom;
-        public float Right;
-        public float Top;
     }
 
     /// <summary>
@@ -178,7 +177,6 @@ namespace DynaPDF
     /// </summary>
     public struct TPDFOCG
     {
-        public int Handle;
         internal string m_Name;
 
         public string Name()
