@@ -325,8 +325,9 @@ namespace DynaPDF
         }
 
         /// <summary>
-        /// Converts NumComps float components (0 to 1) of a gray, RGB or CMYK colour to opaque RGB,
-        /// red in the low byte and 0xFF in the high one. A count that doesn't fit SrcCS gives 0.
+        /// Converts NumComps float components (0 to 1) of a gray, RGB or CMYK colour to RGB as
+        /// blue &lt;&lt; 16 | green &lt;&lt; 8 | red, with 0 in the high byte. A count that doesn't
+        /// fit SrcCS gives 0.
         /// </summary>
         public uint ConvColor(IntPtr Color, int NumComps, TExtColorSpace SrcCS, IntPtr IColorSpace, TExtColorSpace DestCS)
         {
@@ -349,7 +350,7 @@ namespace DynaPDF
             {
                 return 0;
             }
-            return 0xFF000000u | Byte(b) << 16 | Byte(g) << 8 | Byte(r);
+            return Byte(b) << 16 | Byte(g) << 8 | Byte(r);
         }
 
         private static uint Byte(double v)
