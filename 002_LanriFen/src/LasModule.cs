@@ -188,7 +188,16 @@ namespace LanriFen
         {
             _binaryReader = new BinaryReader(File.OpenRead(lasFilePath));
             Header = new LasHeader();
-            Header.Load(_binaryReader);
+            try
+            {
+                Header.Load(_binaryReader);
+            }
+            catch
+            {
+                // A header that can't be read leaves no file open behind the exception.
+                _binaryReader.Dispose();
+                throw;
+            }
 
             // From 1.4 on, the 64-bit count is used, because the legacy 32-bit count may be zero
             // for large or newer-format files. A missing value gives 0 points.

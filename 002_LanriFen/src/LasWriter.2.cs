@@ -432,6 +432,9 @@ namespace LanriFen
         /// </summary>
         public void Close()
         {
+            // A second call, such as Dispose after Close, finds the file already finished.
+            if (_binaryWriter == null) return;
+
             // Buffered point bytes are flushed before seeking back, so the header patches land at
             // the intended offsets.
             _binaryWriter.Flush();
@@ -467,10 +470,12 @@ namespace LanriFen
 
             // Closing the BinaryWriter also closes the underlying FileStream.
             _binaryWriter.Close();
+            _binaryWriter = null;
         }
 
         /// <summary>
-        /// Disposing runs the header patching, so a using block finalizes the file.
+        /// Disposing runs the header patching, so a using block finalizes the file, unless Close
+        /// already did.
         /// </summary>
         public void Dispose() => this.Close();
     }

@@ -473,9 +473,11 @@ namespace LanriFen
             for (int col = 0; col < 3; col++)
             {
                 // Negative round-off eigenvalues are clamped to zero. Singular values at or below
-                // 1e-10 leave their U column unset, as happens with collinear control points.
+                // 1e-10 or a millionth of the largest leave their U column unset, as with coplanar
+                // or collinear control points, whose zero round-off in H^T*H leaves near 1e-8 of
+                // the largest.
                 double sigma = Math.Sqrt(Math.Max(eigenvals[col], 0.0));
-                if (sigma > 1e-10)
+                if (sigma > 1e-10 && sigma > 1e-6 * Math.Sqrt(Math.Max(eigenvals[0], 0.0)))
                 {
                     for (int row = 0; row < 3; row++)
                     {
@@ -487,11 +489,32 @@ namespace LanriFen
                 }
             }
 
-            // Fill null columns from the corresponding V columns.
+            // Null columns complete U to an orthonormal basis, or R = V * U^T is not a rotation.
+            // Column 0 is V's (no column is valid when all points coincide). Column 1 is V's
+            // column 1 or 2, whichever lies less along column 0, made square to it. Column 2 is
+            // the cross product of columns 0 and 1; the reflection guard below settles its sign.
             for (int col = 0; col < 3; col++)
                 if (!valid[col])
-                    for (int row = 0; row < 3; row++)
-                        U[row, col] = V[row, col];
+                {
+                    if (col == 0)
+                        for (int row = 0; row < 3; row++)
+                            U[row, col] = V[row, col];
+                    else if (col == 1)
+                    {
+                        double d1 = U[0, 0] * V[0, 1] + U[1, 0] * V[1, 1] + U[2, 0] * V[2, 1];
+                        double d2 = U[0, 0] * V[0, 2] + U[1, 0] * V[1, 2] + U[2, 0] * V[2, 2];
+                        int c = Math.Abs(d1) <= Math.Abs(d2) ? 1 : 2;
+                        double d = c == 1 ? d1 : d2, norm = Math.Sqrt(1.0 - d * d);
+                        for (int row = 0; row < 3; row++)
+                            U[row, 1] = (V[row, c] - d * U[row, 0]) / norm;
+                    }
+                    else
+                    {
+                        U[0, 2] = U[1, 0] * U[2, 1] - U[2, 0] * U[1, 1];
+                        U[1, 2] = U[2, 0] * U[0, 1] - U[0, 0] * U[2, 1];
+                        U[2, 2] = U[0, 0] * U[1, 1] - U[1, 0] * U[0, 1];
+                    }
+                }
 
             return U;
         }

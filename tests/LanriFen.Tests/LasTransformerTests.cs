@@ -68,6 +68,25 @@ namespace LanriFen.Tests
             Assert.True(t.RmsResidual > 0.1);
         }
 
+        [Theory]
+        [InlineData(2)]
+        [InlineData(3)]
+        public void ComputeOnTooFewPointsForAFullRankStillGivesProperRotation(int count)
+        {
+            // A quarter turn about Y tilts the points' line or plane, then (10, 20, 30).
+            var source = Source[..count];
+            var t = LasTransformer.Compute(source, Array.ConvertAll(source, p => new LasXYZ(p.Z + 10, p.Y + 20, -p.X + 30)));
+
+            var r = t.Rotation;
+            for (int i = 0; i < 3; i++)
+                for (int j = 0; j < 3; j++)
+                    Assert.Equal(i == j ? 1 : 0, r[i, 0] * r[j, 0] + r[i, 1] * r[j, 1] + r[i, 2] * r[j, 2], 9);
+            Assert.Equal(1.0, r[0, 0] * (r[1, 1] * r[2, 2] - r[1, 2] * r[2, 1])
+                            - r[0, 1] * (r[1, 0] * r[2, 2] - r[1, 2] * r[2, 0])
+                            + r[0, 2] * (r[1, 0] * r[2, 1] - r[1, 1] * r[2, 0]), 9);
+            Assert.True(t.RmsResidual < 1e-9);
+        }
+
         [Fact]
         public void ComputeRejectsBadPointArrays()
         {
