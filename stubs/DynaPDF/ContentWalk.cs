@@ -311,11 +311,8 @@ namespace DynaPDF
             {
                 for (int i = 0; i < records.Count; i++)
                 {
-                    // The handler reads Source as UTF-16, so its buffer holds twice its Length in bytes.
-                    byte[] raw = new byte[2 * records[i].Source.Length];
-                    records[i].Source.CopyTo(raw, 0);
                     char[] text = records[i].Text.ToString().ToCharArray();
-                    pins.Add(GCHandle.Alloc(raw, GCHandleType.Pinned));
+                    pins.Add(GCHandle.Alloc(records[i].Source, GCHandleType.Pinned));
                     pins.Add(GCHandle.Alloc(text, GCHandleType.Pinned));
                     source[i] = new TTextRecordA { Advance = records[i].Advance, Text = pins[2 * i].AddrOfPinnedObject(), Length = records[i].Source.Length };
                     kerning[i] = new TTextRecordW

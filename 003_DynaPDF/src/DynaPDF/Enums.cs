@@ -469,10 +469,10 @@ public enum TViewPrefAddVal
     avViewPrintTrimBox = 1 << 9,
 
     /// <summary>
-    /// AV_NON_FULL_SRC_MASK covers only avNonFullScrUseNone and avNonFullScrUseThumbs; Outlines and
-    /// OC lie outside it.
+    /// AV_NON_FULL_SRC_MASK covers avNonFullScrUseNone, avNonFullScrUseOutlines and
+    /// avNonFullScrUseThumbs; OC lies outside it.
     /// </summary>
-    AV_NON_FULL_SRC_MASK = avNonFullScrUseNone | avNonFullScrUseThumbs,
+    AV_NON_FULL_SRC_MASK = avNonFullScrUseNone | avNonFullScrUseOutlines | avNonFullScrUseThumbs,
     AV_DIRECTION_MASK = avDirectionL2R | avDirectionR2L,
     AV_VIEW_PRINT_MASK = avViewPrintArtBox | avViewPrintBleedBox | avViewPrintCropBox | avViewPrintMediaBox | avViewPrintTrimBox
 }

@@ -36,6 +36,8 @@ namespace IxveRa
         private int pathId;
         public int page;
         private TPDFRect mCropBox;
+        // The bucket and layer that enclose each open marked-content block.
+        private Stack<(OCG, string)> mMarkedContent = new Stack<(OCG, string)>();
 
         public ValmemexPdfExtractor()
         {
@@ -319,11 +321,13 @@ namespace IxveRa
 
         /// <summary>
         /// The template matrix arrives as six doubles in a, b, c, d, x, y order and is folded into
-        /// the current matrix. With no matrix, the state is unchanged.
+        /// the current matrix. With no matrix, the state is unchanged. The state is saved first and
+        /// parseEndTemplate restores it, so the template matrix ends with the template.
         /// </summary>
         int parseBeginTemplate( IntPtr Data, IntPtr Object, int Handle, ref TPDFRect BBox, IntPtr Matrix )
         {
             double[] v = new double[6];
+            SaveGState();
 
             //not sure about the Template Matrix, need more clairity on this, but it seems to fix some text rotation problema.
             if (Matrix != IntPtr.Zero)
@@ -345,6 +349,7 @@ namespace IxveRa
 
         void parseEndTemplate( IntPtr Data )
         {
+            RestoreGState();
             Console.WriteLine( "parseEndTemplate" );
         }
 
@@ -425,7 +430,7 @@ namespace IxveRa
                         byte[] bytes = Encoding.Unicode.GetBytes( Marshal.PtrToStringUni( recordW.Text, (int)recordW.Length ) );
 
                         TTextRecordA recordA = Source[i];
-                        byte[] baBytes = Encoding.Unicode.GetBytes( Marshal.PtrToStringUni( recordA.Text, (int)recordA.Length ) );
+                        byte[] baBytes = Encoding.Unicode.GetBytes( Marshal.PtrToStringAnsi( recordA.Text, (int)recordA.Length ) );
 
                         string ascii = Encoding.ASCII.GetString( baBytes );
 
@@ -498,10 +503,10 @@ namespace IxveRa
             }
             catch(Exception e)
             {
-
+                Console.WriteLine( "parseShowTextArrayW: text run dropped: " + e.Message );
             }
-            // An exception outside the per-record loop drops the whole run. 0 is still returned so
-            // parsing goes on.
+            // An exception outside the per-record loop drops the whole run and is written to the
+            // console. 0 is still returned so parsing goes on.
             return 0;
         }
 
@@ -509,6 +514,7 @@ namespace IxveRa
         {
             // TPDFMarkedContentType.mcOCG means this is a layer
             // TPDFMarkedContentType.mcMC means no layer. (it's just a marked group)
+            mMarkedContent.Push( (mCurrentOcg, mCurrentLayer) );
             if (Type == TPDFMarkedContentType.mcOCG)
             {
                 // Every start of an OCG block adds a new bucket. A layer entered several times
@@ -521,21 +527,18 @@ namespace IxveRa
                 mCurrentOcg = new OCG( oc );
                 ocgs.Add( mCurrentOcg );
             }
-            else
-            {
-                // Plain marked content goes to the NO OCG bucket at index 0, but mCurrentLayer
-                // keeps its previous value.
-                mCurrentOcg = ocgs[0];
-            }
+            // Plain marked content stays in the enclosing bucket and layer.
             return 0;
         }
 
         void parseEndMarkedContent( IntPtr Data, TPDFMarkedContentType Type, int Invisible )
         {
-            // The end of any marked-content block, nested or not, returns to index 0 and an empty
-            // layer name rather than to an enclosing layer.
+            // The end of a marked-content block returns to the bucket and layer that enclosed it.
+            // An end with no open block returns to index 0 and an empty layer name.
             mCurrentLayer = "";
             mCurrentOcg = ocgs[0];
+            if (mMarkedContent.Count > 0)
+                (mCurrentOcg, mCurrentLayer) = mMarkedContent.Pop();
         }
 
         void parseSetLineWidth( IntPtr Data, IntPtr Object, double Value )
@@ -639,14 +642,13 @@ namespace IxveRa
             double yy2 = y3;
             Transform( m_GState.Matrix, ref xx2, ref yy2 );
 
+            // The last segment's end is stored relative to the crop box already.
             Segment last = mCurrentPath.segments[mCurrentPath.segments.Count - 1];
             double x1 = last.x;
             double y1 = last.y;
 
-            x1 -= mCropBox.Left;
             xx -= mCropBox.Left;
             xx2 -= mCropBox.Left;
-            y1 -= mCropBox.Bottom;
             yy -= mCropBox.Bottom;
             yy2 -= mCropBox.Bottom;
 
@@ -715,7 +717,8 @@ namespace IxveRa
                 // point. Drawing these extra lines makes me do some weird stuff because the lines will over lap each other.
                 // I compared the two segments and they were the exact same. It looks to me like the rendering specifications
                 // require that the lines are drawn, but really they don't stack and make everything darker from a user stand point.
-                Segment first = mCurrentPath.segments[0];
+                // The current subpath starts at the last Move.
+                Segment first = mCurrentPath.segments.FindLast( s => s.mType == Segment.SegmentType.Move );
                 Segment last = mCurrentPath.segments[mCurrentPath.segments.Count - 1];
                 if(!(last.x == first.x && last.y == first.y)) // if the two points are the same don't draw the line between them.
                 {
