@@ -474,7 +474,7 @@ namespace LanriFen
             {
                 // Negative round-off eigenvalues are clamped to zero. Singular values at or below
                 // 1e-10 or a millionth of the largest leave their U column unset, as with coplanar
-                // or collinear control points, whose zero round-off in H^T*H leaves near 1e-8 of
+                // or collinear control points: round-off in H^T*H lifts their zero to near 1e-8 of
                 // the largest.
                 double sigma = Math.Sqrt(Math.Max(eigenvals[col], 0.0));
                 if (sigma > 1e-10 && sigma > 1e-6 * Math.Sqrt(Math.Max(eigenvals[0], 0.0)))
@@ -492,7 +492,8 @@ namespace LanriFen
             // Null columns complete U to an orthonormal basis, or R = V * U^T is not a rotation.
             // Column 0 is V's (no column is valid when all points coincide). Column 1 is V's
             // column 1 or 2, whichever lies less along column 0, made square to it. Column 2 is
-            // the cross product of columns 0 and 1; the reflection guard below settles its sign.
+            // the cross product of columns 0 and 1; the reflection guard in ComputeRigidTransform
+            // settles its sign.
             for (int col = 0; col < 3; col++)
                 if (!valid[col])
                 {

@@ -73,9 +73,9 @@ namespace LanriFen.Tests
         [InlineData(3)]
         public void ComputeOnTooFewPointsForAFullRankStillGivesProperRotation(int count)
         {
-            // A quarter turn about Y tilts the points' line or plane, then (10, 20, 30).
+            // A turn about Y (cosine 0.8, sine 0.6) tilts the points' line or plane, then (10, 20, 30).
             var source = Source[..count];
-            var t = LasTransformer.Compute(source, Array.ConvertAll(source, p => new LasXYZ(p.Z + 10, p.Y + 20, -p.X + 30)));
+            var t = LasTransformer.Compute(source, Array.ConvertAll(source, p => new LasXYZ(0.8 * p.X + 0.6 * p.Z + 10, p.Y + 20, -0.6 * p.X + 0.8 * p.Z + 30)));
 
             var r = t.Rotation;
             for (int i = 0; i < 3; i++)
