@@ -1,5 +1,5 @@
 // Stand-in for CPDF, the main class of DynaPDF's .NET interface (a commercial PDF library that no
-// registry here serves), with only the members that the files in 003_DynaPDF call. It reads PDF files
+// registry here serves), with only the members that the files in DynaPDF/ call. It reads PDF files
 // with PdfPig: a new document takes the pages, layers and page labels of an imported file, and
 // ParseContent walks a page's content through ContentWalk. It never writes a PDF.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for the part of DynaPDF's .NET interface (a commercial PDF library that no registry here
-// serves) that the files in 003_DynaPDF use and do not hold: the records, classes and enumerations
+// serves) that the files in DynaPDF/ use and do not hold: the records, classes and enumerations
 // below, each with only the members that those files and the CPDF stand-in use.
 using System;
 using System.Runtime.InteropServices;
