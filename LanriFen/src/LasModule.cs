@@ -208,7 +208,7 @@ namespace LanriFen
 
             // VLRs between the header and the point data are skipped, not parsed. Reading starts
             // at OffsetToPointData, so header bytes left unread have no effect.
-            _binaryReader.BaseStream.Seek((long)Header.OffsetToPointData, SeekOrigin.Begin);
+            _binaryReader.BaseStream.Seek(Header.OffsetToPointData, SeekOrigin.Begin);
         }
 
         /// <summary>
@@ -324,8 +324,7 @@ namespace LanriFen
             // Seek if there are extra Extra Bytes / End of Point Data
             if (Header.PointDataRecordLength > bytesRead)
             {
-                uint extra = (uint)(Header.PointDataRecordLength - bytesRead);
-                _binaryReader.BaseStream.Seek((long)extra, SeekOrigin.Current);
+                _binaryReader.BaseStream.Seek(Header.PointDataRecordLength - bytesRead, SeekOrigin.Current);
             }
 
             CurrentPoint = p;

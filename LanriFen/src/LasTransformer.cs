@@ -376,15 +376,15 @@ namespace LanriFen
 
             // V From the eigenvectors of H^T*H.
             var HtH = MatMul_AtA(H);
-            double[] eigDecomp;
+            double[] eigenvals;
             double[,] V;
-            JacobiEigen3(HtH, out eigDecomp, out V);
+            JacobiEigen3(HtH, out eigenvals, out V);
             // Sorting keeps each V column paired with its eigenvalue, so the weakest axis ends up
             // in column 2. The reflection guard below flips that column.
-            SortDesc3(ref eigDecomp, V);
+            SortDesc3(ref eigenvals, V);
 
             // U from H*V scaled by the singular values.
-            var U = ComputeLeftSingularVectors(H, V, eigDecomp);
+            var U = ComputeLeftSingularVectors(H, V, eigenvals);
 
             // R = V * U^T.
             R = MatMul_ABt(V, U);

@@ -67,18 +67,18 @@ namespace LanriFen
             // Header sizes / offsets by LAS version
             if (versionMajor > 1 || (versionMajor == 1 && versionMinor == 4))
             {
-                _header.HeaderSize = (ushort)375;
+                _header.HeaderSize = 375;
                 // No VLRs are written, so point data starts directly after the header.
                 _header.OffsetToPointData = 375;
             }
             else if (versionMajor == 1 && versionMinor == 3)
             {
-                _header.HeaderSize = (ushort)235;
+                _header.HeaderSize = 235;
                 _header.OffsetToPointData = 235;
             }
             else
             {
-                _header.HeaderSize = (ushort)227;
+                _header.HeaderSize = 227;
                 _header.OffsetToPointData = 227;
             }
 
@@ -94,16 +94,16 @@ namespace LanriFen
             WriteHeaderPlaceholders();
 
             // Cache patch offsets for fast updates later
-            _bboxPatchPosition = _headerPatchPosition + (long)179; // offset to min/max block as defined below (6 doubles)
+            _bboxPatchPosition = _headerPatchPosition + 179; // offset to min/max block as defined below (6 doubles)
             // 107 is the sum of the fields before it: 4 signature, 2+2 source ID and encoding, 16
             // GUID, 2 version, 64 for the two strings, 4 for the date, 2 header size, 4 data
             // offset, 4 VLR count, 1 format ID and 2 record length. This holds only while the
             // field types written in WriteHeaderPlaceholders keep these sizes.
-            _pointCountPatchPosition = _headerPatchPosition + (long)107; // Number of Point Records (uint32)
+            _pointCountPatchPosition = _headerPatchPosition + 107; // Number of Point Records (uint32)
             _returnsPatchPosition = _pointCountPatchPosition + 4; // start of 5×uint32 counts
 
             if (_header.HeaderSize == 375) // 1.4+ extended
-                _pointCount15PatchPosition = _headerPatchPosition + (long)255; // jump target for 15-return count block
+                _pointCount15PatchPosition = _headerPatchPosition + 255; // jump target for 15-return count block
             else
                 _pointCount15PatchPosition = 0;
         }
@@ -447,25 +447,25 @@ namespace LanriFen
 
             // Patch legacy returns array (5×uint32)
             for (int i = 0; i < 5; i++)
-                _binaryWriter.Write(i < 15 ? Convert.ToUInt32(_returnsCount[i]) : 0U);
+                _binaryWriter.Write(Convert.ToUInt32(_returnsCount[i]));
 
             // Patch min/max block (X max, X min, Y max, Y min, Z max, Z min)
             _binaryWriter.BaseStream.Seek(_bboxPatchPosition, SeekOrigin.Begin);
             // Max is written before min on each axis, matching the order documented in the comment
             // above. If no point was written, the initial extremes are stored as they are.
-            _binaryWriter.Write((double)_xMax); _binaryWriter.Write((double)_xMin);
-            _binaryWriter.Write((double)_yMax); _binaryWriter.Write((double)_yMin);
-            _binaryWriter.Write((double)_zMax); _binaryWriter.Write((double)_zMin);
+            _binaryWriter.Write(_xMax); _binaryWriter.Write(_xMin);
+            _binaryWriter.Write(_yMax); _binaryWriter.Write(_yMin);
+            _binaryWriter.Write(_zMax); _binaryWriter.Write(_zMin);
 
             if (_pointCount15PatchPosition > 0)
             {
                 // 64-bit total
                 _binaryWriter.BaseStream.Seek(_pointCount15PatchPosition - 8, SeekOrigin.Begin);
-                _binaryWriter.Write((ulong)_numberOfPoints);
+                _binaryWriter.Write(_numberOfPoints);
 
                 // 15×64-bit returns counts
                 _binaryWriter.BaseStream.Seek(_pointCount15PatchPosition, SeekOrigin.Begin);
-                for (int i = 0; i < 15; i++) _binaryWriter.Write((ulong)_returnsCount[i]);
+                for (int i = 0; i < 15; i++) _binaryWriter.Write(_returnsCount[i]);
             }
 
             // Closing the BinaryWriter also closes the underlying FileStream.
