@@ -8,47 +8,47 @@ namespace DynaPDF
 	/// </summary>
 	public class CPDFContentParser : IDisposable
 	{
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi)]
 		private static extern void psrAbort(IntPtr Ctx);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi)]
 		private static extern int psrChangeAltFont(IntPtr IPDF, IntPtr Ctx, int Handle);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi)]
 		private static extern void psrClearSelection(IntPtr Ctx);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi)]
 		private static extern IntPtr psrCreateParserContext(IntPtr IPDF, TOptimizeFlags Flags, TOptimizeParams_I Parms);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi)]
 		private static extern int psrDeleteOperator(IntPtr Ctx, int Index);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi)]
 		private static extern int psrDeleteOperatorInObject(IntPtr Ctx, IntPtr ObjPtr, int Index);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi)]
 		private static extern void psrDeleteParserContext(ref IntPtr Ctx);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi, EntryPoint = "psrDeleteText")]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi, EntryPoint = "psrDeleteText")]
 		private static extern int psrDeleteText1(IntPtr IPDF, IntPtr Ctx, IntPtr Area, TDeleteTextFlags Flags);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi, EntryPoint = "psrDeleteText")]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi, EntryPoint = "psrDeleteText")]
 		private static extern int psrDeleteText2(IntPtr IPDF, IntPtr Ctx, ref TFltRect Area, TDeleteTextFlags Flags);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi, EntryPoint = "psrExtractText")]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi, EntryPoint = "psrExtractText")]
 		private static extern int psrExtractText1(IntPtr IPDF, IntPtr Ctx, TTextExtractionFlags Flags, IntPtr Area, ref IntPtr Text, ref int TextLen);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi, EntryPoint = "psrExtractText")]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi, EntryPoint = "psrExtractText")]
 		private static extern int psrExtractText2(IntPtr IPDF, IntPtr Ctx, TTextExtractionFlags Flags, ref TFltRect Area, ref IntPtr Text, ref int TextLen);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Unicode, EntryPoint = "psrFindText")]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Unicode, EntryPoint = "psrFindText")]
 		private static extern int psrFindText1(IntPtr IPDF, IntPtr Ctx, IntPtr Area, TSearchType SearchType, TTextSelection Last, string Text, int TextLen, TTextSelection SelText);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Unicode, EntryPoint = "psrFindText")]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Unicode, EntryPoint = "psrFindText")]
 		private static extern int psrFindText2(IntPtr IPDF, IntPtr Ctx, ref TFltRect Area, TSearchType SearchType, TTextSelection Last, string Text, int TextLen, TTextSelection SelText);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi)]
 		private static extern int psrGetSelBBox(IntPtr IPDF, IntPtr Ctx, TTextSelection SelText, ref TBBox BBox);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi)]
 		private static extern int psrGetSelBBox2(IntPtr IPDF, TTextSelection SelText, IntPtr QuadPoint);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi)]
 		private static extern int psrGetSelText(IntPtr IPDF, TTextSelection SelText, ref IntPtr Text, ref int TextLen);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi)]
 		private static extern int psrParsePage(IntPtr IPDF, IntPtr Ctx, IntPtr UserData, TPDFParseCallbacks Funcs, int PageNum, TContentParseFlags Flags, TContentParseParms Parms, ref TContent Out);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Unicode)]
 		private static extern int psrReplaceSelText(IntPtr IPDF, IntPtr Ctx, TReplaceTextFlags Flags, TTextSelection SelText, string Text, int TextLen);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi)]
 		private static extern void psrReset(IntPtr Ctx);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Unicode)]
 		private static extern int psrSetAltFontW(IntPtr IPDF, IntPtr Ctx, string Name, TFStyle Style, double Size, int Embed, TCodepage CP);
-		[DllImport("dynapdf", CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
+		[DllImport(m_DynaPDFLib, CharSet = CharSet.Ansi)]
 		private static extern int psrWriteToPage(IntPtr IPDF, IntPtr Ctx, TOptimizeFlags Flags, TOptimizeParams_I Parms);
 		private const string m_DynaPDFLib = "dynapdf";
 		private IntPtr m_Ctx;
@@ -68,8 +68,7 @@ namespace DynaPDF
 			// A zero context means the engine could not create one, so the constructor throws
 			// instead of leaving an object that every later call would hand a null handle.
 			this.m_Ctx = CPDFContentParser.psrCreateParserContext(this.m_Instance, Flags, this.m_Parms);
-			IntPtr zero = IntPtr.Zero;
-			if (zero.Equals(this.m_Ctx))
+			if (this.m_Ctx == IntPtr.Zero)
 			{
 				throw new Exception("Out of Memory");
 			}
@@ -102,8 +101,7 @@ namespace DynaPDF
 					Marshal.FreeHGlobal(this.m_Parms.ExcludeCS);
 				}
 				this.m_Parms = null;
-				IntPtr zero = IntPtr.Zero;
-				if (!zero.Equals(this.m_Ctx))
+				if (this.m_Ctx != IntPtr.Zero)
 				{
 					// The context is passed by ref so the native call can update m_Ctx, which the
 					// zero check above relies on for a repeated dispose.
@@ -187,8 +185,6 @@ namespace DynaPDF
 		}
 		public bool GetSelBBox2(TTextSelection SelText, ref TFltPoint[] QuadPoint)
 		{
-			int i;
-			TFltPoint point = default(TFltPoint);
 			// A missing or too short array is replaced, because the native call always writes four
 			// points.
 			if (QuadPoint == null || QuadPoint.Length < 4)
@@ -197,19 +193,16 @@ namespace DynaPDF
 			}
 			// An unmanaged buffer of exactly four TFltPoint structures receives the quad points.
 			// For example, an 8-byte point gives a 32-byte buffer.
-			IntPtr buffer = Marshal.AllocHGlobal(4 * Marshal.SizeOf<TFltPoint>(point));
+			IntPtr buffer = Marshal.AllocHGlobal(4 * Marshal.SizeOf<TFltPoint>());
 			IntPtr current = buffer;
 			bool result;
 			if (CPDFContentParser.psrGetSelBBox2(this.m_Instance, SelText, current) != 0)
 			{
-				for (i = 0; i < 4; i++)
+				for (int i = 0; i < 4; i++)
 				{
 					// Each point is copied out and the cursor advanced by one structure size.
-					// 64-bit arithmetic keeps the address from overflowing on 64-bit processes.
-					QuadPoint[i] = (TFltPoint)Marshal.PtrToStructure(current, typeof(TFltPoint));
-					long address = current.ToInt64();
-					address += (long)Marshal.SizeOf<TFltPoint>(point);
-					current = new IntPtr(address);
+					QuadPoint[i] = Marshal.PtrToStructure<TFltPoint>(current);
+					current += Marshal.SizeOf<TFltPoint>();
 				}
 				Marshal.FreeHGlobal(buffer);
 				result = true;

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace DynaPDF
 {
@@ -30,11 +31,11 @@ public delegate void TSetWordSpacing(IntPtr Data, IntPtr Object, double Value);
 /// <summary>
 /// Count, at index 4, gives the number of elements marshalled for Source.
 /// </summary>
-public delegate int TShowTextArrayA(IntPtr Data, IntPtr Object, ref TCTM Matrix, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPArray, SizeParamIndex = 4)] TTextRecordA[] Source, int Count, double Width);
+public delegate int TShowTextArrayA(IntPtr Data, IntPtr Object, ref TCTM Matrix, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 4)] TTextRecordA[] Source, int Count, double Width);
 /// <summary>
 /// SizeParamIndex = 4 points to Count for both Source and Kerning. Here Count sits at parameter
 /// index 4, so both arrays get Count elements.
 /// </summary>
-public delegate int TShowTextArrayW(IntPtr Data, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPArray, SizeParamIndex = 4)] TTextRecordA[] Source, ref TCTM Matrix, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.LPArray, SizeParamIndex = 4)] TTextRecordW[] Kerning, int Count, double Width, int Decoded);
+public delegate int TShowTextArrayW(IntPtr Data, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 4)] TTextRecordA[] Source, ref TCTM Matrix, [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 4)] TTextRecordW[] Kerning, int Count, double Width, int Decoded);
 #pragma warning restore S101
 }

@@ -635,7 +635,7 @@ namespace DynaPDF
 	public struct TContent
 	{
 		public int Count;
-		public System.IntPtr OP;
+		public IntPtr OP;
 	}
 	/// <summary>
 	/// Pack=1 puts the Param pointer right after the one-byte OP with no padding, so the layout
@@ -645,7 +645,7 @@ namespace DynaPDF
 	public struct TContentOP
 	{
 		public byte OP;
-		public System.IntPtr Param;
+		public IntPtr Param;
 	}
 	public enum TContentParseFlags
 	{
