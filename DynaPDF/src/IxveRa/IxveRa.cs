@@ -85,33 +85,31 @@ namespace IxveRa
         /// <summary>
         /// The value from ConvColor is treated as having red in its low byte. Color.FromArgb reads
         /// it with red and blue swapped, and the channels are put back in order. Three components
-        /// are made fully opaque, while other counts keep the returned alpha byte. Example: rr =
+        /// are made fully opaque, while other counts keep the returned alpha byte. Example: rgb =
         /// 0x000000FF comes back as 0xFFFF0000, opaque red.
         /// </summary>
         private int convertColor( IntPtr colorPtr, int numComps, DynaPDF.TExtColorSpace CS, IntPtr IColorSpace )
         {
-            uint rr = pdf.ConvColor( colorPtr, numComps, CS, IColorSpace, DynaPDF.TExtColorSpace.esDeviceRGB );
+            uint rgb = pdf.ConvColor( colorPtr, numComps, CS, IColorSpace, DynaPDF.TExtColorSpace.esDeviceRGB );
             if (numComps == 1) // this is wrong, but not sure what's the best way to handle it.
             {
-                Color c2 = System.Drawing.Color.FromArgb( (int)rr );
-                return (int)rr;
+                return (int)rgb;
             }
             else if(numComps == 3)
             {
-                Color c3 = System.Drawing.Color.FromArgb( (int)rr );
+                Color c3 = System.Drawing.Color.FromArgb( (int)rgb );
                 return System.Drawing.Color.FromArgb( 255, c3.B, c3.G, c3.R ).ToArgb();
             }
             else
             {
                 // A zero result stays 0, which Path.isHidden reads as no colour.
-                if (rr == 0)
+                if (rgb == 0)
                 {
                     return 0; // transparent
                 }
 
-                var color = System.Drawing.Color.FromArgb( (int)rr );
-                var color2 = System.Drawing.Color.FromArgb( color.A, color.B, color.G, color.R );
-                return color2.ToArgb();
+                var color = System.Drawing.Color.FromArgb( (int)rgb );
+                return System.Drawing.Color.FromArgb( color.A, color.B, color.G, color.R ).ToArgb();
             }
         }
 
@@ -427,12 +425,10 @@ namespace IxveRa
                 {
                     try {
                         TTextRecordW recordW = Kerning[i];
-                        byte[] bytes = Encoding.Unicode.GetBytes( Marshal.PtrToStringUni( recordW.Text, (int)recordW.Length ) );
+                        byte[] bytes = Encoding.Unicode.GetBytes( Marshal.PtrToStringUni( recordW.Text, recordW.Length ) );
 
                         TTextRecordA recordA = Source[i];
-                        byte[] baBytes = Encoding.Unicode.GetBytes( Marshal.PtrToStringAnsi( recordA.Text, (int)recordA.Length ) );
-
-                        string ascii = Encoding.ASCII.GetString( baBytes );
+                        byte[] baBytes = Encoding.Unicode.GetBytes( Marshal.PtrToStringAnsi( recordA.Text, recordA.Length ) );
 
                         if (i > 0)
                         {
@@ -440,7 +436,7 @@ namespace IxveRa
                         }
                         text += UnicodeEncoding.Unicode.GetString( bytes );
                     }
-                    catch(Exception e)
+                    catch(Exception)
                     {
                     }
                 }
@@ -478,7 +474,7 @@ namespace IxveRa
                 y2 -= mCropBox.Bottom;
                 y3 -= mCropBox.Bottom;
 
-                Text t_ = new Text( text, x, y, x2, y2, x3, y3 ) { page = page };
+                Text textRun = new Text( text, x, y, x2, y2, x3, y3 ) { page = page };
                 string name = fontInfo.FontName;
                 // Strips a subset tag, so "ABCDEF+Name" becomes "Name". Only the part after the
                 // first '+' and before any second one is kept.
@@ -486,18 +482,18 @@ namespace IxveRa
                 {
                     name = name.Split( new string[] { "+" }, StringSplitOptions.None )[1];
                 }
-                t_.fontName = name;
-                t_.fontFamily = fontInfo.FontFamily;
-                t_.stringWidth = Width;
-                t_.height = m_GState.FontSize;
+                textRun.fontName = name;
+                textRun.fontFamily = fontInfo.FontFamily;
+                textRun.stringWidth = Width;
+                textRun.height = m_GState.FontSize;
                 // This is the angle of the up vector, not the baseline: unrotated text gives
                 // atan2(8.4, 0) = π/2.
-                t_.rotation = Math.Atan2( y2 - y, x2 - x );
-                t_.strokeColor = m_GState.FillColor; // Seems that the FillColor is what it used for drawing the text.
-                t_.isHidden = m_GState.TextDrawMode == TDrawMode.dmInvisible || m_GState.TextDrawMode == TDrawMode.dmNone;
-                t_.layer = mCurrentLayer;
+                textRun.rotation = Math.Atan2( y2 - y, x2 - x );
+                textRun.strokeColor = m_GState.FillColor; // Seems that the FillColor is what it used for drawing the text.
+                textRun.isHidden = m_GState.TextDrawMode == TDrawMode.dmInvisible || m_GState.TextDrawMode == TDrawMode.dmNone;
+                textRun.layer = mCurrentLayer;
 
-                mCurrentOcg.texts.Add( t_ );
+                mCurrentOcg.texts.Add( textRun );
                 if (mCurrentOcg.texts.Count == 99)
                     System.Console.WriteLine( "" );
             }
@@ -603,25 +599,25 @@ namespace IxveRa
         /// </summary>
         int parseBezierTo1( IntPtr Data, IntPtr Object, double x1, double y1, double x3, double y3 )
         {
-            double x = x1;
-            double y = y1;
-            Transform( m_GState.Matrix, ref x, ref y );
+            double cx1 = x1;
+            double cy1 = y1;
+            Transform( m_GState.Matrix, ref cx1, ref cy1 );
 
-            double xx = x3;
-            double yy = y3;
-            Transform( m_GState.Matrix, ref xx, ref yy );
+            double ex = x3;
+            double ey = y3;
+            Transform( m_GState.Matrix, ref ex, ref ey );
 
-            double x2 = xx;
-            double y2 = yy;
+            double cx2 = ex;
+            double cy2 = ey;
 
-            x -= mCropBox.Left;
-            x2 -= mCropBox.Left;
-            xx -= mCropBox.Left;
-            y -= mCropBox.Bottom;
-            y2 -= mCropBox.Bottom;
-            yy -= mCropBox.Bottom;
+            cx1 -= mCropBox.Left;
+            cx2 -= mCropBox.Left;
+            ex -= mCropBox.Left;
+            cy1 -= mCropBox.Bottom;
+            cy2 -= mCropBox.Bottom;
+            ey -= mCropBox.Bottom;
 
-            Bezier b = new Bezier( x, y, x2, y2, xx, yy );
+            Bezier b = new Bezier( cx1, cy1, cx2, cy2, ex, ey );
 
             mCurrentPath.segments.Add( b );
 
@@ -634,25 +630,25 @@ namespace IxveRa
         /// </summary>
         int parseBezierTo2( IntPtr Data, IntPtr Object, double x2, double y2, double x3, double y3 )
         {
-            double xx = x2;
-            double yy = y2;
-            Transform( m_GState.Matrix, ref xx, ref yy );
+            double cx2 = x2;
+            double cy2 = y2;
+            Transform( m_GState.Matrix, ref cx2, ref cy2 );
 
-            double xx2 = x3;
-            double yy2 = y3;
-            Transform( m_GState.Matrix, ref xx2, ref yy2 );
+            double ex = x3;
+            double ey = y3;
+            Transform( m_GState.Matrix, ref ex, ref ey );
 
             // The last segment's end is stored relative to the crop box already.
             Segment last = mCurrentPath.segments[mCurrentPath.segments.Count - 1];
-            double x1 = last.x;
-            double y1 = last.y;
+            double cx1 = last.x;
+            double cy1 = last.y;
 
-            xx -= mCropBox.Left;
-            xx2 -= mCropBox.Left;
-            yy -= mCropBox.Bottom;
-            yy2 -= mCropBox.Bottom;
+            cx2 -= mCropBox.Left;
+            ex -= mCropBox.Left;
+            cy2 -= mCropBox.Bottom;
+            ey -= mCropBox.Bottom;
 
-            Bezier b = new Bezier( x1, y1, xx, yy, xx2, yy2 );
+            Bezier b = new Bezier( cx1, cy1, cx2, cy2, ex, ey );
 
             mCurrentPath.segments.Add( b );
 
@@ -665,26 +661,26 @@ namespace IxveRa
         /// </summary>
         int parseBezierTo3( IntPtr Data, IntPtr Object, double x1, double y1, double x2, double y2, double x3, double y3 )
         {
-            double xx = x1;
-            double yy = y1;
-            Transform( m_GState.Matrix, ref xx, ref yy );
+            double cx1 = x1;
+            double cy1 = y1;
+            Transform( m_GState.Matrix, ref cx1, ref cy1 );
 
-            double xxx = x2;
-            double yyy = y2;
-            Transform( m_GState.Matrix, ref xxx, ref yyy );
+            double cx2 = x2;
+            double cy2 = y2;
+            Transform( m_GState.Matrix, ref cx2, ref cy2 );
 
-            double xxxx = x3;
-            double yyyy = y3;
-            Transform( m_GState.Matrix, ref xxxx, ref yyyy );
+            double ex = x3;
+            double ey = y3;
+            Transform( m_GState.Matrix, ref ex, ref ey );
 
-            xx -= mCropBox.Left;
-            xxx -= mCropBox.Left;
-            xxxx -= mCropBox.Left;
-            yy -= mCropBox.Bottom;
-            yyy -= mCropBox.Bottom;
-            yyyy -= mCropBox.Bottom;
+            cx1 -= mCropBox.Left;
+            cx2 -= mCropBox.Left;
+            ex -= mCropBox.Left;
+            cy1 -= mCropBox.Bottom;
+            cy2 -= mCropBox.Bottom;
+            ey -= mCropBox.Bottom;
 
-            Bezier b = new Bezier( xx, yy, xxx, yyy, xxxx, yyyy );
+            Bezier b = new Bezier( cx1, cy1, cx2, cy2, ex, ey );
 
             mCurrentPath.segments.Add( b );
 
@@ -744,9 +740,6 @@ namespace IxveRa
                     Segment seg = mCurrentPath.segments[i];
                     if (seg.mType == Segment.SegmentType.Move)
                     {
-                        var savX = seg.x;
-                        var savY = seg.y;
-
                         if (i > 0)
                         {
                             if (!Double.IsNaN( prevX ) && !Double.IsNaN( prevY ))
@@ -756,8 +749,8 @@ namespace IxveRa
                                 i = i + 1;
                             }
                         }
-                        prevX = savX;
-                        prevY = savY;
+                        prevX = seg.x;
+                        prevY = seg.y;
                     }
                 }
             }
@@ -886,7 +879,7 @@ namespace IxveRa
             for (int i = 0; i < labelCount; i++)
             {
                 TPDFPageLabel pageLabel = new TPDFPageLabel();
-                bool result = pdf.GetPageLabel( i, ref pageLabel );
+                pdf.GetPageLabel( i, ref pageLabel );
             }
         }
 
@@ -901,9 +894,7 @@ namespace IxveRa
             for (int i = 0; i < ocgCount; i++)
             {
                 TPDFOCG ocg = new TPDFOCG();
-                bool ocgResult = pdf.GetOCG( i, ref ocg );
-
-                if (ocgResult)
+                if (pdf.GetOCG( i, ref ocg ))
                 {
                     ocgs.Add( new OCG( ocg ) );
                 }
@@ -1174,7 +1165,6 @@ namespace IxveRa
                     if (m_Items != null)
                         m_Items.CopyTo( arr, 0 );
                     m_Items = arr;
-                    arr = null;
                 }
                 catch
                 {
