@@ -254,19 +254,19 @@ namespace DynaPDF
 		public bool WriteToPage(TOptimizeFlags Flags, TOptimizeParams Parms)
 		{
 			bool result = false;
-			TOptimizeParams_I tOptimizeParams_I = null;
+			TOptimizeParams_I marshalledParms = null;
 			try
 			{
 				// These parameters are temporary, unlike m_Parms. The finally block frees their
 				// ExcludeCS allocation even when the native write throws.
-				this.m_PDF.GetOptimizeParams(Parms, false, ref tOptimizeParams_I);
-				result = (CPDFContentParser.psrWriteToPage(this.m_Instance, this.m_Ctx, Flags, tOptimizeParams_I) != 0);
+				this.m_PDF.GetOptimizeParams(Parms, false, ref marshalledParms);
+				result = (CPDFContentParser.psrWriteToPage(this.m_Instance, this.m_Ctx, Flags, marshalledParms) != 0);
 			}
 			finally
 			{
-				if (tOptimizeParams_I != null && !tOptimizeParams_I.ExcludeCS.Equals(IntPtr.Zero))
+				if (marshalledParms != null && !marshalledParms.ExcludeCS.Equals(IntPtr.Zero))
 				{
-					Marshal.FreeHGlobal(tOptimizeParams_I.ExcludeCS);
+					Marshal.FreeHGlobal(marshalledParms.ExcludeCS);
 				}
 			}
 			return result;
